@@ -1,4 +1,11 @@
 using System;
+using System.Linq;
+using Lorvizo.Multiplayer.Friends;
+using Lorvizo.Multiplayer.Managers;
+using Sfs2X;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Server;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +29,57 @@ public abstract class EngineTest
         if (wire != null) wire(c);
         go.SetActive(true);
         return c;
+    }
+
+    // A new session, connected and logged in, with the multiplayer layer listening to it.
+    protected static SmartFox Connect()
+    {
+        GameServer.Reset();
+        var sfs = new SmartFox();
+        MPConnection.Session = sfs;
+        sfs.Connect("127.0.0.1", 9933);
+        sfs.Send(new LoginRequest("", "", "Game"));
+        MPRequests.Init();
+        FriendsManager.Init(false);
+        FriendsManager.AllFriends.Clear();
+        FriendsManager.PendingRequests.Clear();
+        FriendsManager.QRInvitations.Clear();
+        GameServer.Requests.Clear();
+        return sfs;
+    }
+
+    // An SFSObject from key and value pairs, each value put with its own type.
+    protected static SFSObject Obj(params object[] pairs)
+    {
+        var o = new SFSObject();
+        for (int i = 0; i < pairs.Length; i += 2)
+        {
+            var key = (string)pairs[i];
+            switch (pairs[i + 1])
+            {
+                case int v: o.PutInt(key, v); break;
+                case long v: o.PutLong(key, v); break;
+                case bool v: o.PutBool(key, v); break;
+                case double v: o.PutDouble(key, v); break;
+                case string v: o.PutUtfString(key, v); break;
+                case int[] v: o.PutIntArray(key, v); break;
+                case short[] v: o.PutShortArray(key, v); break;
+                case ISFSArray v: o.PutSFSArray(key, v); break;
+            }
+        }
+        return o;
+    }
+
+    protected static SFSArray Arr(params ISFSObject[] items)
+    {
+        var a = new SFSArray();
+        foreach (var item in items) a.AddSFSObject(item);
+        return a;
+    }
+
+    protected static ISFSObject Last(string cmd)
+    {
+        return GameServer.Sent(cmd).LastOrDefault();
     }
 
     protected static void Frames(float seconds, float step = 0.1f)
