@@ -31,15 +31,12 @@ public static class ExtensionMethods {
 
     static Font ForAll = null;
 
-    /// <summary>
-    /// Only the object and its direct children are tagged; grandchildren keep their tags.
-    /// </summary>
     public static void SetTagRecursively(this GameObject gameObj, string tagName) {
 
         gameObj.tag = tagName;
         foreach (Transform child in gameObj.transform) 
         {
-            child.gameObject.tag = tagName;
+            child.gameObject.SetTagRecursively(tagName);
         }
     }
 

@@ -17,6 +17,20 @@ public abstract class EngineTest
     protected EngineTest()
     {
         Engine.Reset();
+        GameServer.Reset();
+        MPConnection.Session = new SmartFox();
+        var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+        ProgressManager.instance.Reset();
+    }
+
+    // The game as the first scene starts it, run until its main menu.
+    protected static GameManager StartGame()
+    {
+        var game = new GameObject("GameManager").AddComponent<GameManager>();
+        for (int i = 0; i < 30 && game.CurrentStage != GameManager.GameStage.MainMenu; i++)
+            Engine.RunFrame(0.1f);
+        return game;
     }
 
     // A new object under parent, inactive while the script's fields are wired when wired is given.

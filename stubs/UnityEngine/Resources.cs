@@ -135,7 +135,7 @@ namespace UnityEngine
         {
             if (types.TryGetValue(name, out var t)) return t;
             t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .FirstOrDefault(x => x.FullName == name || x.Name == name);
+                .FirstOrDefault(x => (x.FullName == name || x.Name == name) && typeof(Object).IsAssignableFrom(x));
             if (t == null) throw new InvalidDataException("Unknown type " + name);
             return types[name] = t;
         }

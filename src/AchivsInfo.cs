@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The achievements, loaded from "_AchivementsInfo".
+/// </summary>
+public class AchivsInfo : ScriptableObject
+{
+}
