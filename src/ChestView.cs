@@ -160,6 +160,7 @@ public class ChestView : ChestLogic
 	public override void getChest(ChestsManager.ChestType t, ChestsInfoScript.ChestResult cr)
 	{
 		base.getChest(t, cr);
+		ReloadGame = false;
 		if (t == ChestsManager.ChestType.champion)
 		{
 			tAnim = ChempionOpenCloseAnim;
