@@ -11,6 +11,8 @@ static class Program
         new GameObject("GameManager").AddComponent<GameManager>();
         for (int frame = 0; frame < 600 && GameManager.instance.CurrentStage != GameManager.GameStage.MainMenu; frame++)
             Engine.RunFrame(1f / 30);
+        for (int frame = 0; frame < 5; frame++)
+            Engine.RunFrame(1f / 30);
         Console.WriteLine("Stage: " + GameManager.instance.CurrentStage + ", connected: " + ConnectionManager.instance.IsConnected);
         foreach (var root in Engine.Roots)
             Print(root, 0);

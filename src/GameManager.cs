@@ -52,6 +52,7 @@ public class GameManager : MonoBehaviour
         ConnectionManager.instance.Connect(() =>
         {
             LoadingPanel.instance.StopLoading();
+            TopPanelView.instance.Init();
             LoadLevel(ScenesNames.MainMenu, GameStage.MainMenu);
         });
     }

@@ -80,6 +80,18 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                Array.Copy(pixels, (y + j) * width + x, block, j * blockWidth, blockWidth);
+            return block;
+        }
+
+        public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
+
+        public void Apply() { }
+
         public byte[] EncodeToPNG()
         {
             var png = PngBuilder.Create(width, height, true);
