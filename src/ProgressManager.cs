@@ -169,7 +169,7 @@ public class ProgressManager
     {
         // Bodies, wheels and wings, indexed as Cust's enums.
         var res = new List<ItemProgress>[3];
-        int[] counts = { 3, 3, 2 };
+        int[] counts = { Enum.GetValues(typeof(Cust.BodyKart)).Length, Enum.GetValues(typeof(Cust.WheelKart)).Length, Enum.GetValues(typeof(Cust.WingKart)).Length };
         for (int i = 0; i < res.Length; i++)
         {
             res[i] = new List<ItemProgress>();

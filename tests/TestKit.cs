@@ -22,6 +22,7 @@ public abstract class EngineTest
         var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
         ProgressManager.instance.Reset();
+        Lorvizo.InAppPurchases.InAppManager.ClearPaid();
     }
 
     // The game as the first scene starts it, run until its main menu.
