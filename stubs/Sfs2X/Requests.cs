@@ -23,6 +23,12 @@ namespace Sfs2X.Requests
         }
     }
 
+    public class LeaveRoomRequest : IRequest
+    {
+        public Room Room { get; private set; }
+        public LeaveRoomRequest(Room room) { Room = room; }
+    }
+
     public class ExtensionRequest : IRequest
     {
         public string Command { get; private set; }
