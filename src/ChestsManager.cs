@@ -77,8 +77,17 @@ public class ChestsManager : MonoBehaviour
         MPRequests.OnCheastResponse -= OnCheastResponse;
     }
 
+    private bool[] wasAvalible = new bool[3];
+
     void Update()
     {
+        for (int i = 0; i < wasAvalible.Length; i++)
+        {
+            bool avalible = IsAvalible((ChestType)i);
+            if (avalible && !wasAvalible[i])
+                PopUpsManager.instance.ShowChests("Open the Loot Box to Get Reward", i, 3f);
+            wasAvalible[i] = avalible;
+        }
         for (int i = 0; i < TimeLeft.Length; i++)
             TimeLeft[i] = Mathf.Clamp(TimeLeft[i] - Time.unscaledDeltaTime, 0, float.MaxValue);
         if (PremiumTime > 0)

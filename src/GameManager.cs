@@ -53,6 +53,7 @@ public class GameManager : MonoBehaviour
         {
             LoadingPanel.instance.StopLoading();
             TopPanelView.instance.Init();
+            PopUpsManager.instance.init();
             LoadLevel(ScenesNames.MainMenu, GameStage.MainMenu);
         });
     }

@@ -114,6 +114,7 @@ public class ProgressManager
 
     public class AchivProgress
     {
+        public float progress;
         public bool popUpShow;
     }
 

@@ -74,12 +74,27 @@ namespace Sfs2X.Server
             Client.Dispatch(SFSEvent.PUBLIC_MESSAGE, new Dictionary<string, object> { { "room", Client.LastJoinedRoom }, { "sender", sender }, { "message", message }, { "data", data } });
         }
 
-        public static Room JoinRoom(string name)
+        // Joins the player to a new room with these other users in it.
+        public static Room JoinRoom(string name, params User[] users)
         {
             var room = new Room(++lastId, name);
+            room.UserList.Add(Client.MySelf);
+            room.UserList.AddRange(users);
             Client.LastJoinedRoom = room;
             Client.Dispatch(SFSEvent.ROOM_JOIN, new Dictionary<string, object> { { "room", room } });
             return room;
+        }
+
+        public static void UserEnterRoom(User user)
+        {
+            Client.LastJoinedRoom.UserList.Add(user);
+            Client.Dispatch(SFSEvent.USER_ENTER_ROOM, new Dictionary<string, object> { { "room", Client.LastJoinedRoom }, { "user", user } });
+        }
+
+        public static void UserExitRoom(User user)
+        {
+            Client.LastJoinedRoom.UserList.Remove(user);
+            Client.Dispatch(SFSEvent.USER_EXIT_ROOM, new Dictionary<string, object> { { "room", Client.LastJoinedRoom }, { "user", user } });
         }
 
         // The connection drops, as when the network goes away.

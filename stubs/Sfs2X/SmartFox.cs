@@ -68,6 +68,8 @@ namespace Sfs2X.Core
         public const string CONNECTION_LOST = "connectionLost";
         public const string LOGIN = "login";
         public const string ROOM_JOIN = "roomJoin";
+        public const string USER_ENTER_ROOM = "userEnterRoom";
+        public const string USER_EXIT_ROOM = "userExitRoom";
         public const string PUBLIC_MESSAGE = "publicMessage";
         public const string PRIVATE_MESSAGE = "privateMessage";
         public const string EXTENSION_RESPONSE = "extensionResponse";
@@ -78,9 +80,18 @@ namespace Sfs2X.Entities
 {
     public class User
     {
+        readonly System.Collections.Generic.Dictionary<string, Variables.UserVariable> variables = new System.Collections.Generic.Dictionary<string, Variables.UserVariable>();
+
         public int Id { get; private set; }
         public string Name { get; private set; }
         public bool IsItMe { get; private set; }
+
+        public Variables.UserVariable GetVariable(string name)
+        {
+            return variables.TryGetValue(name, out var v) ? v : null;
+        }
+
+        public void SetVariable(Variables.UserVariable variable) { variables[variable.Name] = variable; }
 
         public User(int id, string name, bool isItMe = false)
         {
@@ -94,17 +105,30 @@ namespace Sfs2X.Entities
     {
         public int Id { get; private set; }
         public string Name { get; private set; }
+        public System.Collections.Generic.List<User> UserList { get; private set; }
 
         public Room(int id, string name)
         {
             Id = id;
             Name = name;
+            UserList = new System.Collections.Generic.List<User>();
         }
     }
 }
 
 namespace Sfs2X.Entities.Variables
 {
-    // The namespace is imported by the game, which uses none of its types.
-    public interface UserVariable { }
+    public interface UserVariable
+    {
+        string Name { get; }
+        object GetValue();
+    }
+
+    public class SFSUserVariable : UserVariable
+    {
+        readonly object value;
+        public string Name { get; private set; }
+        public SFSUserVariable(string name, object value) { Name = name; this.value = value; }
+        public object GetValue() { return value; }
+    }
 }
