@@ -34,6 +34,11 @@ public class FriendsLogic : MonoBehaviour
 
     private readonly HashSet<string> avatarsAsked = new HashSet<string>();
 
+    /// <summary>
+    /// Joins the friend whose invitation was accepted from a pop-up, or else opens the player's
+    /// own lobby; then opens the invitations tab when a race invitation waits, the search tab when
+    /// the player has no friends, or else the friends list.
+    /// </summary>
     public virtual void Start()
     {
         var invitation = QRInvations.Find(f => f.Id == QRRequestFriend);
@@ -48,6 +53,13 @@ public class FriendsLogic : MonoBehaviour
             int car = ProgressManager.activeprog.activeCarID;
             FriendsManager.QRCreateRoom(ExtensionMethods.GetCarPower(car), 0, ExtensionMethods.LevelsConstants.LevelsInfo.Find(l => l.isMP).ID, new[] { car });
         }
+
+        if (QRInvations.Count > 0)
+            ShowInvations();
+        else if (Friends.Count == 0)
+            ShowSearch();
+        else
+            ShowFriends();
     }
 
     #region Events

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Lorvizo.Multiplayer.Friends;
 using Lorvizo.Multiplayer.Managers;
 using Sfs2X;
@@ -14,8 +16,21 @@ using Xunit;
 // Each test starts from an empty scene and drives it frame by frame through the engine stand-in.
 public abstract class EngineTest
 {
+    // The game's static events as they start, before any script subscribed.
+    static readonly Dictionary<FieldInfo, object> events = new Dictionary<FieldInfo, object>();
+
+    static EngineTest()
+    {
+        foreach (var type in new[] { typeof(MPRequests), typeof(FriendsManager), typeof(MPRoom), typeof(DefaultAvatarMenu), typeof(FacebookBtnLogic) })
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    events[field] = field.GetValue(null);
+    }
+
     protected EngineTest()
     {
+        foreach (var e in events)
+            e.Key.SetValue(null, e.Value);
         Engine.Reset();
         GameServer.Reset();
         MPConnection.Session = new SmartFox();
@@ -23,6 +38,11 @@ public abstract class EngineTest
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
         ProgressManager.instance.Reset();
         Lorvizo.InAppPurchases.InAppManager.ClearPaid();
+        FriendsManager.AllFriends.Clear();
+        FriendsManager.PendingRequests.Clear();
+        FriendsManager.QRInvitations.Clear();
+        FriendsLogic.QRRequestFriend = 0;
+        FriendsLogic.isFriendsRaceStarted = false;
     }
 
     // The game as the first scene starts it, run until its main menu.
@@ -56,9 +76,6 @@ public abstract class EngineTest
         sfs.Send(new LoginRequest("", "", "Game"));
         MPRequests.Init();
         FriendsManager.Init(false);
-        FriendsManager.AllFriends.Clear();
-        FriendsManager.PendingRequests.Clear();
-        FriendsManager.QRInvitations.Clear();
         GameServer.Requests.Clear();
         return sfs;
     }

@@ -53,8 +53,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (interactable && gameObject.activeInHierarchy) isOn = !isOn;
+        }
+
         public class ToggleEvent : UnityEvent<bool> { }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
