@@ -37,7 +37,8 @@ public class TopPanelLogic : MonoBehaviour
     {
         if (stage != currentStage)
         {
-            prevStage = currentStage;
+            if (currentStage != GameManager.GameStage.none)
+                prevStage = currentStage;
             currentStage = stage;
         }
     }

@@ -19,10 +19,6 @@ public class ChestsTests : EngineTest
         return Obj(new object[] { "cheast_id", id }.Concat(pairs).ToArray());
     }
 
-    static bool Shows(ChestView view, string path)
-    {
-        return view.transform.FindChild(path).gameObject.activeSelf;
-    }
 
     [Fact]
     public void ChestsScreenShowsOpensAndTimesOut()

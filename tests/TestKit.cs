@@ -114,6 +114,11 @@ public abstract class EngineTest
         return GameServer.Sent(cmd).LastOrDefault();
     }
 
+    protected static bool Shows(Component root, string path)
+    {
+        return root.transform.FindChild(path).gameObject.activeInHierarchy;
+    }
+
     protected static void Frames(float seconds, float step = 0.1f)
     {
         for (float t = 0; t < seconds - 1e-4f; t += step) Engine.RunFrame(step);

@@ -13,10 +13,6 @@ public class TopPanelTests : EngineTest
         return view.transform.FindChild(path).GetComponent<Button>();
     }
 
-    static bool Shows(Component view, string path)
-    {
-        return view.transform.FindChild(path).gameObject.activeInHierarchy;
-    }
 
     [Fact]
     public void TopPanelShowsTheProgressLayoutsAndOpensItsWindows()
