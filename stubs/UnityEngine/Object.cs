@@ -96,11 +96,13 @@ namespace UnityEngine
             }
         }
 
-        internal void Deactivate()
+        // OnDisable; an object going inactive also stops its scripts' coroutines, a disabled
+        // script keeps them.
+        internal void Deactivate(bool stopCoroutines = true)
         {
             if (!enabledSent) return;
             enabledSent = false;
-            if (this is MonoBehaviour mb) mb.StopAllCoroutines();
+            if (stopCoroutines && this is MonoBehaviour mb) mb.StopAllCoroutines();
             Send("OnDisable");
         }
     }
@@ -111,7 +113,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return _enabled; }
-            set { _enabled = value; if (value) Activate(); else Deactivate(); }
+            set { _enabled = value; if (value) Activate(); else Deactivate(false); }
         }
     }
 
