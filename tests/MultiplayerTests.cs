@@ -304,6 +304,18 @@ public class MultiplayerTests : EngineTest
         GameServer.PublicMessage(new User(40, "other"), "x", Obj("smileId", 7));
         Assert.Equal(3, chat.Received.Count);
 
+        // A second lobby visit opens before the server joins the new room; an invitation joins another.
+        chat.gameObject.SetActive(false);
+        chat.gameObject.SetActive(true);
+        GameServer.JoinRoom("Second");
+        GameServer.PublicMessage(new User(40, "other"), "x", Obj("smileId", 8));
+        GameServer.JoinRoom("Invited", new User(41, "host"));
+        chat.pressSmile(4);
+        var mine = (PublicMessageRequest)GameServer.Requests.Last();
+        Assert.Same(sfs.LastJoinedRoom, mine.Room);
+        GameServer.PublicMessage(sfs.MySelf, mine.Message, mine.Parameters);
+        Assert.Equal(new[] { "False 40 8", "True " + sfs.MySelf.Id + " 4" }, chat.Received.Skip(3));
+
         Connect();
         var late = Make<ChatProbe>("Late");
         Frames(3.5f);

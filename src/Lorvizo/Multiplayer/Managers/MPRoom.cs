@@ -7,9 +7,9 @@ using Sfs2X.Entities.Data;
 namespace Lorvizo.Multiplayer.Managers
 {
     /// <summary>
-    /// The room the server last joined the player to: the players in it, and the public messages
-    /// said in it; the smile id rides in the message's data, a player's car in its "tuning"
-    /// variable.
+    /// The room the server last joined the player to, one object a session pointed at each room
+    /// joined: the players in it, and the public messages said in it; the smile id rides in the
+    /// message's data, a player's car in its "tuning" variable.
     /// </summary>
     public class MPRoom
     {
@@ -25,12 +25,7 @@ namespace Lorvizo.Multiplayer.Managers
 
         public event DelUserMessageReceived OnUserMessageReceived = delegate { };
 
-        public readonly Room Room;
-
-        private MPRoom(Room room)
-        {
-            Room = room;
-        }
+        public Room Room { get; private set; }
 
         internal static void Listen(SmartFox sfs)
         {
@@ -43,7 +38,8 @@ namespace Lorvizo.Multiplayer.Managers
 
         private static void OnRoomJoin(BaseEvent e)
         {
-            LastJoinedRoom = new MPRoom((Room)e.Params["room"]);
+            LastJoinedRoom = LastJoinedRoom ?? new MPRoom();
+            LastJoinedRoom.Room = (Room)e.Params["room"];
             foreach (var user in LastJoinedRoom.Room.UserList)
                 OnUserEnterRoom(ToMPUser(user));
         }
