@@ -55,9 +55,12 @@ public class ChestsManager : MonoBehaviour
         get { return ProgressManager.game.isPremium || PremiumTime > 0; }
     }
 
+    // Set by the server's first answer to Check: no box is available before it.
+    private bool isChecked;
+
     public bool IsAvalible(ChestType type)
     {
-        if (TimeLeft[(int)type] > 0)
+        if (!isChecked || TimeLeft[(int)type] > 0)
             return false;
         if (type == ChestType.champion)
             return ChampionProgress >= ChampionWins;
@@ -111,6 +114,7 @@ public class ChestsManager : MonoBehaviour
 
     void OnCheastResponse(MPCheastRequestType request, params MPCheast[] cheasts)
     {
+        isChecked |= request == MPCheastRequestType.Check;
         foreach (var cheast in cheasts)
         {
             if (cheast.error != null || cheast.cheast_id < 0 || cheast.cheast_id >= TimeLeft.Length)

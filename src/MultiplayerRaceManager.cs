@@ -15,10 +15,11 @@ public class MultiplayerRaceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the race's room on the server.
+    /// Leaves the race's room on the server, and so ends a friends race.
     /// </summary>
     public void Quit()
     {
+        FriendsLogic.isFriendsRaceStarted = false;
         MPConnection.Session.Send(new LeaveRoomRequest(MPConnection.Session.LastJoinedRoom));
     }
 }

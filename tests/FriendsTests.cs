@@ -157,6 +157,7 @@ public class FriendsTests : EngineTest
     [Fact]
     public void PopUpsShowOnceWhereTheyMay()
     {
+        System.IO.File.WriteAllText(ProgressManager.FilePath, "{\"game\": {\"level\": 2}}");
         var game = StartGame();
         var popups = PopUpsManager.instance;
         ProgressManager.statistics.crown = 2;
@@ -179,21 +180,29 @@ public class FriendsTests : EngineTest
         ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", 1);
         Assert.True(popups.AchivsPref.activeSelf);
         Assert.Equal("FRIENDLY", popups.AchivsTitle.text);
+        Assert.Equal("Have friends in the game", popups.AchivsDesc.text);
         Assert.Equal(Audio.Action.OnAchievementComplete, Audio.LastPlayed);
         Frames(3);
         ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", 2);
         Assert.False(popups.gameObject.activeSelf);
 
+        // The loot boxes wait for the server's Check answer, then follow its countdown.
         var chests = ChestsManager.instance;
-        chests.TimeLeft[0] = 0.5f;
+        Assert.False(Shows(TopPanelView.instance, "Top/Chests/Marker"));
+        GameServer.Reply("cheast_request", Obj("request_type", "Check", "success", Arr(Obj("cheast_id", 0, "seconds_to_unlock", 7200L))));
+        game.OnStateChange(GameManager.GameStage.MainMenu);
         Frames(1);
-        Assert.False(popups.gameObject.activeSelf);
-        ProgressManager.game.level = 2;
-        chests.TimeLeft[0] = 0.5f;
-        Frames(1);
+        Assert.False(popups.gameObject.activeSelf || Shows(TopPanelView.instance, "Top/Chests/Marker"));
+        Engine.RunFrame(7200);
+        Frames(0.2f);
         Assert.True(popups.ChestsPref.activeSelf && popups.ChestsIcoDaily.activeSelf);
         Assert.Equal("Open the Loot Box to Get Reward", popups.ChestsText.text);
         Frames(4);
+        Assert.False(popups.gameObject.activeSelf);
+        ProgressManager.game.level = 1;
+        chests.MissionProgress = 3;
+        Frames(1);
+        Assert.False(popups.gameObject.activeSelf);
         game.OnStateChange(GameManager.GameStage.Chests);
         chests.ChampionProgress = 5;
         Frames(0.2f);
@@ -224,5 +233,12 @@ public class FriendsTests : EngineTest
         GameServer.Reply("friend_qr", Obj("request", 0, "friend_id", 5));
         popups.ShowReqvest("ANN", null, 1);
         Assert.False(popups.gameObject.activeSelf);
+        // Quitting the friends race from the race menu ends its block.
+        Make<MultiplayerRaceManager>("Multiplayer");
+        game.CurrentRaceType = GameManager.RaceType.QuickRace;
+        Make<GameLogic>("Menu").MainMenu();
+        GameServer.Reply("friend_handshake", Obj("handshake", 0, "title", "pat", "nickname", "PAT", "id", 9));
+        GameServer.Reply("get_avatar", Obj("id", 9, "source", 1, "local_id", 0));
+        Assert.True(popups.ReqvestPref.activeSelf);
     }
 }

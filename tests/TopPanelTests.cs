@@ -47,6 +47,9 @@ public class TopPanelTests : EngineTest
         Frames(1.5f);
         Assert.Equal("01:02:04", panel.Timer.text);
 
+        GameServer.Reply("cheast_request", Obj("request_type", "Check", "success", Arr()));
+        game.OnStateChange(GameManager.GameStage.MainMenu);
+
         Assert.True(Shows(panel, "Top/Chests/Marker"));
         ChestsManager.instance.TimeLeft = new float[] { 60, 60, 60 };
         game.OnStateChange(GameManager.GameStage.Race);
