@@ -22,6 +22,7 @@ namespace Sfs2X.Server
         {
             Requests.Clear();
             Client = null;
+            lastId = 0;
         }
 
         internal static void Connect(SmartFox sfs, string host, int port)
