@@ -1,5 +1,5 @@
 // The host: creates the start object as the first scene would, runs frames until the main menu is
-// loaded, and prints the active objects and their texts.
+// loaded, prints the active objects and their texts, and quits.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,6 +16,7 @@ static class Program
         Console.WriteLine("Stage: " + GameManager.instance.CurrentStage + ", connected: " + ConnectionManager.instance.IsConnected);
         foreach (var root in Engine.Roots)
             Print(root, 0);
+        Engine.SendApplicationMessage("OnApplicationQuit");
         return GameManager.instance.CurrentStage == GameManager.GameStage.MainMenu ? 0 : 1;
     }
 

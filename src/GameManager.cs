@@ -46,6 +46,8 @@ public class GameManager : MonoBehaviour
     void Start()
     {
         ProgressManager.Load();
+        Audio.soundEnabled = ProgressManager.settings.isSound;
+        Audio.musicEnabled = ProgressManager.settings.isMusic;
         OnStateChange(GameStage.Start);
         LoadingPanel.instance.StartLoading();
         LoadingPanel.instance.ChangeProgress("CONNECTING");
@@ -56,6 +58,18 @@ public class GameManager : MonoBehaviour
             PopUpsManager.instance.init();
             LoadLevel(ScenesNames.MainMenu, GameStage.MainMenu);
         });
+    }
+
+    // The two messages a game on a phone gets before it may be closed: the progress is saved.
+    void OnApplicationPause(bool paused)
+    {
+        if (paused)
+            MPLogin.Save();
+    }
+
+    void OnApplicationQuit()
+    {
+        MPLogin.Save();
     }
 
     public void LoadLevel(ScenesNames scene, GameStage stage)

@@ -66,6 +66,24 @@ public class CoreTests : EngineTest
         ProgressManager.offers.LastVideoGeted = System.DateTime.UtcNow.AddMinutes(-29);
         Assert.StartsWith("00:00:", ProgressManager.offers.GetTimeToVideo());
         Assert.NotEqual("00:00:00", ProgressManager.offers.GetTimeToVideo());
+
+        // A start, coins won in the free-coins window, the sound off, the application paused and quit.
+        StartGame();
+        int before = ProgressManager.game.currency;
+        FreeCoinsWindow.instance.ShowWin();
+        FreeCoinsWindow.instance.But.onClick.Invoke();
+        int coins = ProgressManager.game.currency;
+        Assert.True(coins > before);
+        Engine.SendApplicationMessage("OnApplicationPause", true);
+        Assert.Contains("\"currency\":" + coins, File.ReadAllText(ProgressManager.FilePath));
+        Make<SettingsView>("Settings", null, v => v.Content = new GameObject("Content")).Sound();
+        Engine.SendApplicationMessage("OnApplicationQuit");
+        Engine.Reset();
+        ProgressManager.instance.Reset();
+        Audio.soundEnabled = true;
+        StartGame();
+        Assert.Equal(coins, ProgressManager.game.currency);
+        Assert.False(Audio.soundEnabled);
     }
 
     [Fact]

@@ -38,6 +38,14 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
+        // The host sends the application's messages (OnApplicationPause, OnApplicationQuit) to
+        // every active script.
+        public static void SendApplicationMessage(string message, params object[] args)
+        {
+            foreach (var s in objects.SelectMany(o => o.components).OfType<MonoBehaviour>().Where(Runs).ToList())
+                s.Send(message, args);
+        }
+
         static bool Runs(MonoBehaviour s)
         {
             return !s.destroyed && s.enabled && s.awoken && s.gameObject.activeInHierarchy;

@@ -70,14 +70,14 @@ namespace UnityEngine
 
         internal bool awoken, started, enabledSent;
 
-        internal void Send(string message)
+        internal void Send(string message, params object[] args)
         {
             for (var t = GetType(); t != null && t != typeof(Component); t = t.BaseType)
             {
-                var m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                var m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.GetTypeArray(args), null);
                 if (m != null)
                 {
-                    try { m.Invoke(this, null); }
+                    try { m.Invoke(this, args); }
                     catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
                     return;
                 }
