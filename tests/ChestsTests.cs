@@ -1,7 +1,6 @@
 using System.Linq;
 using Lorvizo.Multiplayer.Managers;
 using Sfs2X.Entities.Data;
-using Sfs2X.Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,11 +8,6 @@ using Xunit;
 
 public class ChestsTests : EngineTest
 {
-    static void ReplyChests(string request, params ISFSObject[] chests)
-    {
-        GameServer.Reply("cheast_request", Obj("request_type", request, "success", Arr(chests)));
-    }
-
     static ISFSObject Box(int id, params object[] pairs)
     {
         return Obj(new object[] { "cheast_id", id }.Concat(pairs).ToArray());

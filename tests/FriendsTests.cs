@@ -189,7 +189,7 @@ public class FriendsTests : EngineTest
         // The loot boxes wait for the server's Check answer, then follow its countdown.
         var chests = ChestsManager.instance;
         Assert.False(Shows(TopPanelView.instance, "Top/Chests/Marker"));
-        GameServer.Reply("cheast_request", Obj("request_type", "Check", "success", Arr(Obj("cheast_id", 0, "seconds_to_unlock", 7200L))));
+        ReplyChests("Check", Obj("cheast_id", 0, "seconds_to_unlock", 7200L));
         game.OnStateChange(GameManager.GameStage.MainMenu);
         Frames(1);
         Assert.False(popups.gameObject.activeSelf || Shows(TopPanelView.instance, "Top/Chests/Marker"));

@@ -109,6 +109,12 @@ public abstract class EngineTest
         return a;
     }
 
+    // The server's answer to a loot-box request, with these boxes.
+    protected static void ReplyChests(string request, params ISFSObject[] chests)
+    {
+        GameServer.Reply("cheast_request", Obj("request_type", request, "success", Arr(chests)));
+    }
+
     protected static ISFSObject Last(string cmd)
     {
         return GameServer.Sent(cmd).LastOrDefault();

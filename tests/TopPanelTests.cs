@@ -47,7 +47,7 @@ public class TopPanelTests : EngineTest
         Frames(1.5f);
         Assert.Equal("01:02:04", panel.Timer.text);
 
-        GameServer.Reply("cheast_request", Obj("request_type", "Check", "success", Arr()));
+        ReplyChests("Check");
         game.OnStateChange(GameManager.GameStage.MainMenu);
 
         Assert.True(Shows(panel, "Top/Chests/Marker"));
