@@ -56,6 +56,8 @@ public class ChatLogic : MonoBehaviour {
 	}
 
 	public virtual void OnDisable() {
+		// The retry coroutine stops too; OnEnable starts it again.
+		StopAllCoroutines();
 		// Unsubscribes only from the room current at disable time.
 		if (MPRoom.LastJoinedRoom != null && isSubscribed) {
 			MPRoom.LastJoinedRoom.OnUserMessageReceived -= OnUserMessageReceived;

@@ -641,9 +641,9 @@ public static class ExtensionMethods {
                 {
                     // Random.Range with ints excludes the upper bound, so the id is always a valid
                     // index into Avatars.
-                    localID = ProgressManager.account.realAvatarID = UnityEngine.Random.Range(0, DefaultIcons.Avatars.Count);
+                    ProgressManager.account.realAvatarID = UnityEngine.Random.Range(0, DefaultIcons.Avatars.Count);
                 }
-                Lorvizo.Multiplayer.Managers.MPRequests.SetAvatar(localID);
+                Lorvizo.Multiplayer.Managers.MPRequests.SetAvatar(ProgressManager.account.realAvatarID);
             }
 
         ProgressManager.account.realAvatarSaved = true;

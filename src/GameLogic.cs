@@ -67,11 +67,11 @@ public class GameLogic : MonoBehaviour {
 		if (FindObjectOfType<MultiplayerRaceManager> ())
 			MultiplayerRaceManager.instance.Quit ();
         
+        // Both branches reset the time scale, because offline and single races may have been paused.
         if (GameManager.instance.CurrentRaceType != GameManager.RaceType.SingleRace) {
+            Time.timeScale = 1;
             GameManager.instance.LoadLevel (GameManager.ScenesNames.MainMenu, GameManager.GameStage.MainMenu);
         } else {
-            // Single races reset time scale before leaving because they may have been paused; the
-            // other branch does not reset it.
             Time.timeScale = 1;
             GameManager.instance.LoadLevel (GameManager.ScenesNames.SinglePlayerLobby, GameManager.GameStage.SingleRace);
         }

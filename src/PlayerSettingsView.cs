@@ -364,12 +364,12 @@ public class PlayerSettingsView : PlayerSettingsLogic {
 	public void OnOk(InputField input)
 	{
 		UserName.interactable = false;
-		// Quote characters are stripped before the new name is sent; an unchanged name sends
-		// nothing.
+		// Quote characters are stripped before the new name is compared and sent; an unchanged
+		// name sends nothing.
+		UserName.text = UserName.text.Replace ("'", string.Empty);
+		UserName.text = UserName.text.Replace ("\"", string.Empty);
+		UserName.text = UserName.text.Replace ("`", string.Empty);
 		if (UserName.text != Name) {
-			UserName.text = UserName.text.Replace ("'", string.Empty);
-			UserName.text = UserName.text.Replace ("\"", string.Empty);
-			UserName.text = UserName.text.Replace ("`", string.Empty);
 			Rename (UserName.text);
 		}
 	}

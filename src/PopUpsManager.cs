@@ -103,8 +103,9 @@ public class PopUpsManager : MonoBehaviour {
 		if(id==OnlineFriendId){
 			MPRequests.OnAvatarReceivedSelf-=getAvatarOnLine;
 			MPRequests.OnAvatarReceivedLocal-=OnAvatarReceivedLocalOnline;
-			// avatar_id indexes the default avatars directly here, with no check for negative
-			// values.
+			// A negative avatar id means no chosen avatar, so a random default is picked.
+			if(avatar_id<0)
+				avatar_id=Random.Range(0,ExtensionMethods.DefaultIcons.Avatars.Count);
 			ShowOnLine(ExtensionMethods.DefaultIcons.Avatars[avatar_id]);
 		}
 
@@ -180,9 +181,11 @@ public class PopUpsManager : MonoBehaviour {
 
 	}
 	/// <summary>
-	/// The pop-up is shown even when id does not match the requested friend.
+	/// Avatar replies come for any id; only the requested friend's shows the pop-up.
 	/// </summary>
 	void getAvatar(int id,Texture2D img){
+		if(id!=ReqvestFriendId)
+			return;
 		if(id==ReqvestFriendId){
 			MPRequests.OnAvatarReceivedSelf-=getAvatar;
 			MPRequests.OnAvatarReceivedLocal-=OnAvatarReceivedLocal;
@@ -190,6 +193,8 @@ public class PopUpsManager : MonoBehaviour {
 		ShowReqvest(ReqName,img,4.0f);
 	}
 	void OnAvatarReceivedLocal(int id,int avatar_id){
+		if(id!=ReqvestFriendId)
+			return;
 		if(id==ReqvestFriendId){
 			MPRequests.OnAvatarReceivedSelf-=getAvatar;
 			MPRequests.OnAvatarReceivedLocal-=OnAvatarReceivedLocal;
@@ -212,7 +217,7 @@ public class PopUpsManager : MonoBehaviour {
 		friend=f;
 	}
 	/// <summary>
-	/// Race invitations only listen for texture avatars; friendReq false makes ShowReqvest wire the
+	/// Race invitations listen for both avatar kinds; friendReq false makes ShowReqvest wire the
 	/// Yes button to pressYes.
 	/// </summary>
 	void prepareShowReqvestRace(Friend f){
@@ -221,6 +226,7 @@ public class PopUpsManager : MonoBehaviour {
 			return;
 		friendReq=false;
 		MPRequests.OnAvatarReceivedSelf+=getAvatar;
+		MPRequests.OnAvatarReceivedLocal+=OnAvatarReceivedLocal;
 		ReqName=f.Nickname;
 		ReqvestFriendId=f.Id;
 		MPRequests.GetAvatar(f.Id);
@@ -275,7 +281,7 @@ public class PopUpsManager : MonoBehaviour {
 	}
 	/// <summary>
 	/// Plays the open animation, waits dilay seconds, then the close animation for 0.5 s before
-	/// hiding. Earlier timers keep running, so a new pop-up can be hidden early by an older timer.
+	/// hiding. A new pop-up stops the earlier timer in unactiveAll, so it gets its whole time.
 	/// </summary>
 	public IEnumerator Timer(float dilay){
 		Anim.Play("Pop_up_open");
@@ -295,10 +301,11 @@ public class PopUpsManager : MonoBehaviour {
 	#endregion
 	#region private
 	/// <summary>
-	/// Hides every panel and loot box icon, so a new pop-up never shows leftovers from the one
-	/// before.
+	/// Hides every panel and loot box icon and stops the earlier timer, so a new pop-up never shows
+	/// leftovers from the one before.
 	/// </summary>
 	void unactiveAll(){
+		StopAllCoroutines();
 		KingPref.SetActive(false);
 		AchivsPref.SetActive(false);
 		ChestsPref.SetActive(false);

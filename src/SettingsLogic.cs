@@ -84,11 +84,9 @@ public class SettingsLogic : MonoBehaviour {
         ProgressManager.game.isTutorialFirstStart = isFirstStart;
 
         ProgressManager.settings.Resolution = res;
+        ProgressManager.locinfo.playerID = playerid;
 
         MPLogin.Save();
-
-        // Restored after the last save, so the saved data does not hold it until the next save.
-        ProgressManager.locinfo.playerID = playerid;
 
     }
     #endregion

@@ -147,6 +147,8 @@ public class TopPanelView : TopPanelLogic
 
     void OnDisable()
     {
+        // Deactivating stops the premium countdown, so the next reset starts it again.
+        counting = false;
         FacebookBtnLogic.OnFBCarEvent -= FBoff;
         Lorvizo.Multiplayer.Managers.MPRequests.OnKingReceived -= setKing;
     }

@@ -52,6 +52,12 @@ public class CoreTests : EngineTest
         MPLogin.Save();
         Assert.Contains("1234", File.ReadAllText(ProgressManager.FilePath));
         Assert.Contains("1234", Last("set_progress").GetUtfString("str_0"));
+        // Progress wider than ASCII is cut by the UTF string limit of 32767 bytes.
+        var wide = new string('я', 20000);
+        MPRequests.SetProgress(wide);
+        var portions = Last("set_progress").GetKeys().OrderBy(k => k.Length).ThenBy(k => k).Select(Last("set_progress").GetUtfString).ToList();
+        Assert.All(portions, p => Assert.True(System.Text.Encoding.UTF8.GetByteCount(p) <= 32767));
+        Assert.Equal(wide, string.Concat(portions));
 
         ProgressManager.instance.Reset();
         Assert.Equal(100, ProgressManager.game.currency);
@@ -147,6 +153,8 @@ public class CoreTests : EngineTest
         Assert.False(File.Exists(avatarFile));
         Assert.Equal(2, Last("set_avatar").GetInt("local_id"));
         Assert.Same(ExtensionMethods.DefaultIcons.Avatars[2], ExtensionMethods.GetRealAvatar());
+        ExtensionMethods.SaveRealAvatar();
+        Assert.Equal(2, Last("set_avatar").GetInt("local_id"));
 
         GameServer.Drop();
         int sent = GameServer.Sent("set_avatar").Count;

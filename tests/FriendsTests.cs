@@ -176,6 +176,10 @@ public class FriendsTests : EngineTest
         Assert.True(popups.OnLinePref.activeSelf);
         Assert.Same(ExtensionMethods.DefaultIcons.Avatars[3], popups.OnLineIco.texture);
         Assert.Equal("ANN", popups.OnLineName.text);
+        GameServer.Reply("friend_online", Obj("title", "bob", "nickname", "BOB", "id", 6));
+        GameServer.Reply("get_avatar", Obj("id", 6, "source", 1, "local_id", -1));
+        Assert.Equal("BOB", popups.OnLineName.text);
+        Assert.Contains(popups.OnLineIco.texture, ExtensionMethods.DefaultIcons.Avatars);
 
         ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", 1);
         Assert.True(popups.AchivsPref.activeSelf);
@@ -210,6 +214,10 @@ public class FriendsTests : EngineTest
 
         game.OnStateChange(GameManager.GameStage.MainMenu);
         GameServer.Reply("friend_handshake", Obj("handshake", 0, "title", "pat", "nickname", "PAT", "id", 9));
+        // Avatar replies for other players show no request.
+        GameServer.Reply("get_avatar", Obj("id", 7, "source", 1, "local_id", 2));
+        GameServer.Reply("get_avatar", Obj("id", 7, "source", 2, "arr_0", new short[0]));
+        Assert.False(popups.gameObject.activeSelf);
         GameServer.Reply("get_avatar", Obj("id", 9, "source", 1, "local_id", 0));
         Assert.Equal("JOIN", popups.ReqvestCuption.text);
         popups.ReqvestYes.onClick.Invoke();
@@ -217,6 +225,11 @@ public class FriendsTests : EngineTest
         Assert.False(popups.gameObject.activeSelf);
 
         GameServer.Reply("friend_api", Obj("response", "friend_getall", "friends", Arr(Friend("ann", 5, true))));
+        GameServer.Reply("friend_qr", Obj("request", 0, "friend_id", 5));
+        GameServer.Reply("get_avatar", Obj("id", 5, "source", 1, "local_id", 2));
+        Assert.Equal("RACE WITH", popups.ReqvestCuption.text);
+        Assert.Same(ExtensionMethods.DefaultIcons.Avatars[2], popups.ReqvestIco.texture);
+        popups.ReqvestNo.onClick.Invoke();
         GameServer.Reply("friend_qr", Obj("request", 0, "friend_id", 5));
         GameServer.Reply("get_avatar", Obj("id", 5, "source", 2, "arr_0", new Texture2D(2, 2).EncodeToPNG().Select(b => (short)b).ToArray()));
         Assert.Equal("RACE WITH", popups.ReqvestCuption.text);

@@ -79,7 +79,9 @@ public class RaceTests : EngineTest
         game.CurrentRaceType = GameManager.RaceType.OfflineRace;
         Make<GameLogic>("Menu").NextRace();
         Assert.Equal("OfflineLobby", SceneManager.GetActiveScene().name);
+        Time.timeScale = 0;
         Make<GameLogic>("Menu").MainMenu();
+        Assert.Equal(1, Time.timeScale);
         Assert.Equal(GameManager.GameStage.MainMenu, game.CurrentStage);
     }
 

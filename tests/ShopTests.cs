@@ -82,6 +82,7 @@ public class ShopTests : EngineTest
         Assert.Equal(5, ProgressManager.gameEnergy.energy);
         Assert.Equal(0, ChestsManager.instance.ChampionProgress);
         Assert.Contains("\"playerName\":\"Kept\"", File.ReadAllText(ProgressManager.FilePath));
+        Assert.Contains("\"playerID\":" + playerId, File.ReadAllText(ProgressManager.FilePath));
         Assert.Equal(2, GameServer.Sent("set_progress").Count);
 
         settings.RestorePurchases();

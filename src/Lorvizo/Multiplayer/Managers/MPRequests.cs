@@ -256,12 +256,17 @@ namespace Lorvizo.Multiplayer.Managers
             SFSObject obj = new SFSObject();
 
             int count = 0;
-            while (count * 32767 < data.Length)
+            int start = 0;
+            while (start < data.Length)
             {
-                int portionLength = Math.Min(32767, data.Length - count * 32767);
+                int portionLength = Math.Min(32767, data.Length - start);
+                // The UTF string limit is 32767 bytes, so a portion of wider chars is halved until it fits.
+                while (Encoding.UTF8.GetByteCount(data.Substring(start, portionLength)) > 32767)
+                    portionLength /= 2;
 
-                obj.PutUtfString("str_" + count.ToString(), data.Substring(count * 32767, portionLength));
+                obj.PutUtfString("str_" + count.ToString(), data.Substring(start, portionLength));
 
+                start += portionLength;
                 count++;
             }
 
@@ -419,12 +424,17 @@ namespace Lorvizo.Multiplayer.Managers
             obj.PutUtfString("merge_title", NameToMerge);
 
             int count = 0;
-            while (count * 32767 < dataToSave.Length)
+            int start = 0;
+            while (start < dataToSave.Length)
             {
-                int portionLength = Math.Min(32767, dataToSave.Length - count * 32767);
+                int portionLength = Math.Min(32767, dataToSave.Length - start);
+                // The UTF string limit is 32767 bytes, so a portion of wider chars is halved until it fits.
+                while (Encoding.UTF8.GetByteCount(dataToSave.Substring(start, portionLength)) > 32767)
+                    portionLength /= 2;
 
-                obj.PutUtfString("str_" + count.ToString(), dataToSave.Substring(count * 32767, portionLength));
+                obj.PutUtfString("str_" + count.ToString(), dataToSave.Substring(start, portionLength));
 
+                start += portionLength;
                 count++;
             }
             Send("merge_account", obj);
