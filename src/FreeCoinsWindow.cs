@@ -1,4 +1,3 @@
-/// File: FreeCoinsWindow.cs
 using System;
 using System.Collections;
 using UnityEngine;

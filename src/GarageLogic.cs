@@ -1,4 +1,3 @@
-/// File: GarageLogic.cs
 using UnityEngine;
 
 /// <summary>
