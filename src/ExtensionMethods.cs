@@ -78,7 +78,7 @@ public static class ExtensionMethods {
         } 
     }
 
-    public static int GetCarСomplexity { get 
+    public static int GetCarComplexity { get 
         {
             int res = 0;
             // Maps the active car's power onto 0..100 between the min and max car power; with min

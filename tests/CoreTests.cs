@@ -117,7 +117,7 @@ public class CoreTests : EngineTest
         Assert.Null(ExtensionMethods.GetCarNameByID(9));
         Assert.Equal(0, ExtensionMethods.GetCarByName("Nobody").Power);
         ProgressManager.activeprog.activeCarID = 1;
-        Assert.Equal(50, ExtensionMethods.GetCarСomplexity);
+        Assert.Equal(50, ExtensionMethods.GetCarComplexity);
 
         Assert.Equal("01:15.500", ExtensionMethods.ConvertToMinutes(75.5f));
         Assert.Equal("ababab", ExtensionMethods.Characters("ab", 3));
