@@ -241,7 +241,7 @@ public class ChestView : ChestLogic
 		{
 			// Seconds to ticks: one tick is 100 ns, so 10,000,000 per second; 3725 seconds shows
 			// as 01:02:05. Times of a day or more wrap past 24 hours.
-			chestDaily.dt = new DateTime((long)(dailyTime * 10000000));
+			chestDaily.dt = new DateTime((long)(dailyTime * TimeSpan.TicksPerSecond));
 			chestDaily.currentState.text = chestDaily.dt.ToString("HH:mm:ss");
 		}
 
@@ -256,7 +256,7 @@ public class ChestView : ChestLogic
 		}
 		else if (championTime > 0)
 		{
-			chestChampion.dt = new DateTime((long)(championTime * 10000000));
+			chestChampion.dt = new DateTime((long)(championTime * TimeSpan.TicksPerSecond));
 			chestChampion.currentState.text = chestChampion.dt.ToString("HH:mm:ss");
 			chestChampion.Icon.SetActive(false);
 		}

@@ -114,7 +114,7 @@ public static class ExtensionMethods {
         // Seconds become milliseconds and then ticks (10,000 ticks per millisecond), so 75.5 gives
         // 01:15.500. The cast drops anything under a millisecond, a negative value makes DateTime
         // throw, and whole hours are not formatted, so 3675 gives 01:15.000.
-        System.DateTime result = new System.DateTime((long)(sec * 1000) * 10000);
+        System.DateTime result = new System.DateTime((long)(sec * 1000) * TimeSpan.TicksPerMillisecond);
         return (result.ToString("mm:ss.fff"));
     }
 

@@ -235,7 +235,7 @@ public class TopPanelView : TopPanelLogic
                 this.Timer.text = dt.ToString(format);
                 // The label updates once per frame until the time drops below zero.
                 yield return null;
-                dt = new DateTime((int)ptime * (long)Mathf.Clamp(TimeSpan.TicksPerSecond, 0, Int64.MaxValue));
+                dt = new DateTime((int)ptime * TimeSpan.TicksPerSecond);
                 ptime -= Time.unscaledDeltaTime;
 			}
 	    }
