@@ -251,7 +251,7 @@ public class ChestView : ChestLogic
 		// instead of a countdown.
 		if (championTime <= 0 && !championAvalible)
 		{
-			chestChampion.currentState.text = championProgress.ToString() + " / 5";
+			chestChampion.currentState.text = championProgress.ToString() + " / " + ChestsManager.ChampionWins;
 			chestChampion.Icon.SetActive(true);
 		}
 		else if (championTime > 0)

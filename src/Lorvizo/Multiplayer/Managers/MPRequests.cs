@@ -259,9 +259,9 @@ namespace Lorvizo.Multiplayer.Managers
             int start = 0;
             while (start < data.Length)
             {
-                int portionLength = Math.Min(32767, data.Length - start);
+                int portionLength = Math.Min(short.MaxValue, data.Length - start);
                 // The UTF string limit is 32767 bytes, so a portion of wider chars is halved until it fits.
-                while (Encoding.UTF8.GetByteCount(data.Substring(start, portionLength)) > 32767)
+                while (Encoding.UTF8.GetByteCount(data.Substring(start, portionLength)) > short.MaxValue)
                     portionLength /= 2;
 
                 obj.PutUtfString("str_" + count.ToString(), data.Substring(start, portionLength));
@@ -427,9 +427,9 @@ namespace Lorvizo.Multiplayer.Managers
             int start = 0;
             while (start < dataToSave.Length)
             {
-                int portionLength = Math.Min(32767, dataToSave.Length - start);
+                int portionLength = Math.Min(short.MaxValue, dataToSave.Length - start);
                 // The UTF string limit is 32767 bytes, so a portion of wider chars is halved until it fits.
-                while (Encoding.UTF8.GetByteCount(dataToSave.Substring(start, portionLength)) > 32767)
+                while (Encoding.UTF8.GetByteCount(dataToSave.Substring(start, portionLength)) > short.MaxValue)
                     portionLength /= 2;
 
                 obj.PutUtfString("str_" + count.ToString(), dataToSave.Substring(start, portionLength));
@@ -592,7 +592,7 @@ namespace Lorvizo.Multiplayer.Managers
                                 var source = data.GetInt("source");
                                 switch (source)
                                 {
-                                    case 1:
+                                    case (int)MPAvatarSource.Local:
                                         //Local id returned
                                         OnAvatarReceivedLocal(id, data.GetInt("local_id"));
                                         break;
@@ -1015,12 +1015,12 @@ namespace Lorvizo.Multiplayer.Managers
             List<short[]> res = new List<short[]>();
             int count = 0;
 
-            while (count * 32767 < array.Length)
+            while (count * short.MaxValue < array.Length)
             {
-                int portionLength = Math.Min(32767, array.Length - count * 32767);
+                int portionLength = Math.Min(short.MaxValue, array.Length - count * short.MaxValue);
 
                 short[] subArray = new short[portionLength];
-                Array.Copy(array, count * 32767, subArray, 0, portionLength);
+                Array.Copy(array, count * short.MaxValue, subArray, 0, portionLength);
                 res.Add(subArray);
 
                 count++;
