@@ -101,7 +101,7 @@ public class FriendsView : FriendsLogic
             // Single quotes, double quotes and backticks are removed from the query before it is
             // sent, and the field shows the cleaned text.
             Name.text = Name.text.Replace("'", string.Empty);
-            Name.text = Name.text.Replace(((char)(34)).ToString(), string.Empty);
+            Name.text = Name.text.Replace("\"", string.Empty);
             Name.text = Name.text.Replace("`", string.Empty);
             SearchFriends(Name.text);
             // Button stays disabled with the spinner shown until RefreshPanels handles the search
@@ -149,7 +149,7 @@ public class FriendsView : FriendsLogic
         FriendsManager.OnFriendQRInvitationDecline += friendInvitationDecline;
         firstSearch = true;
         FBbat.SetActive(true);
-        ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly",(float) FriendsInfo.Count);
+        ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", FriendsInfo.Count);
         // Added on every enable and removed in OnDisable, keeping exactly one listener.
         FBbutNoFriends.onClick.AddListener(FbInvite);
         FBbutNoFriends.transform.parent.gameObject.SetActive(false);
@@ -159,7 +159,7 @@ public class FriendsView : FriendsLogic
         FBbutNoFriends.onClick.RemoveAllListeners();
         base.OnDisable();
         FriendsManager.OnFriendQRInvitationDecline -= friendInvitationDecline;
-        ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", (float)FriendsInfo.Count);
+        ExtensionMethods.AchivementsInfo.ReplaseProgress("Friendly", FriendsInfo.Count);
     }
 
     private void friendInvitationDecline(Friend f) {
@@ -564,11 +564,9 @@ public class FriendsView : FriendsLogic
     /// rerun after any join, leave, kick or car change.
     /// </summary>
     void chetSetPositions() {
-        int z = 0;
         Dictionary<int, Vector2> tt = new Dictionary<int,Vector2>();
         CarsInfoPanels.ForEach(delegate(FriendLobbyPanel carPanel) {
             if (!carPanel.isEmpty) {
-                z++;
                 tt.Add(carPanel.ID, carPanel.transform.position);
             }
         });

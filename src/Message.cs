@@ -113,9 +113,7 @@ public class Message : MonoBehaviour
 		}
 		// Unless asNew is set, every "*" in the original text is replaced by the given text, for
 		// example "+* coins" becomes "+50 coins".
-		var a = !asNew ? StartText.Replace("*", text) : text;
-
-		_Text.text = a;
+		_Text.text = !asNew ? StartText.Replace("*", text) : text;
 	}
 
 	public void Hide()

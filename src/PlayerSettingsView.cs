@@ -176,7 +176,7 @@ public class PlayerSettingsView : PlayerSettingsLogic {
 						S.Value = panel.transform.FindChild ("Value").GetComponent<Text>();
 						StatList.Add (S);
 					} else {
-						GameObject g  =  Instantiate(StatList[0].obj) as GameObject;
+						GameObject g = Instantiate(StatList[0].obj);
 						g.transform.SetParent(StatList[0].obj.transform.parent);
 						g.transform.localScale = StatList[0].obj.transform.localScale;
 						StatField S = new StatField ();

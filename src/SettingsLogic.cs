@@ -57,8 +57,7 @@ public class SettingsLogic : MonoBehaviour {
         if (FBManager.isInited && FBManager.isLogged)
             FBManager.LogOut();
 
-        ProgressManager.PlayerAccount acc = new ProgressManager.PlayerAccount();
-        acc = ProgressManager.account;
+        ProgressManager.PlayerAccount acc = ProgressManager.account;
 
         GameEnergy.instance.RemoveNotification();
         ProgressManager.instance.Reset();

@@ -143,7 +143,7 @@ namespace Lorvizo.Multiplayer.Managers
         {
             if (!isInited)
             {
-                MPConnection.OnSfsChanged += new Action<SmartFox>(OnSfsChanged);
+                MPConnection.OnSfsChanged += OnSfsChanged;
                 MPConnection.Session.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
                 isInited = true;
             }
