@@ -282,12 +282,12 @@ public class FriendsView : FriendsLogic
                 // The template is briefly activated so the clone is created from an active object,
                 // then both are hidden again; the loop below activates only the panels in use.
                 friendPanelInstance.gameObject.SetActive(true);
-                GameObject deyst = Instantiate(friendPanelInstance.gameObject);
-                deyst.transform.SetParent(friendPanelInstance.transform.parent);
-                deyst.transform.localPosition = Vector2.zero;
-                deyst.transform.localScale = friendPanelInstance.transform.localScale;
-                innerPanels.Add(deyst.GetComponent<FriendPanel>());
-                deyst.gameObject.SetActive(false);
+                GameObject clone = Instantiate(friendPanelInstance.gameObject);
+                clone.transform.SetParent(friendPanelInstance.transform.parent);
+                clone.transform.localPosition = Vector2.zero;
+                clone.transform.localScale = friendPanelInstance.transform.localScale;
+                innerPanels.Add(clone.GetComponent<FriendPanel>());
+                clone.gameObject.SetActive(false);
                 friendPanelInstance.gameObject.SetActive(false);
             }
             innerPanels[i].ID = friendList[i].Id;
@@ -564,14 +564,14 @@ public class FriendsView : FriendsLogic
     /// rerun after any join, leave, kick or car change.
     /// </summary>
     void chetSetPositions() {
-        Dictionary<int, Vector2> tt = new Dictionary<int,Vector2>();
+        Dictionary<int, Vector2> positions = new Dictionary<int,Vector2>();
         CarsInfoPanels.ForEach(delegate(FriendLobbyPanel carPanel) {
             if (!carPanel.isEmpty) {
-                tt.Add(carPanel.ID, carPanel.transform.position);
+                positions.Add(carPanel.ID, carPanel.transform.position);
             }
         });
 
-        ChatViewFriends.instance.Init(tt);
+        ChatViewFriends.instance.Init(positions);
     }
 
     public override void RefreshPanelFriends() {

@@ -622,7 +622,7 @@ namespace Lorvizo.Multiplayer.Friends
 
                     // Needs both title and id to match, so an offline friend (Id int.MinValue)
                     // will not match unless the server also sends int.MinValue.
-                    var f = AllFriends.Find(on => (on.Name == rn && on.Id == id));
+                    var f = AllFriends.Find(fr => (fr.Name == rn && fr.Id == id));
                     
                     if (f != null)
                     {
@@ -641,7 +641,7 @@ namespace Lorvizo.Multiplayer.Friends
                         var friendID = response.GetInt("friend_id");
                         // Invitations from anyone not in AllFriends, or from an offline entry
                         // whose Id no longer matches, are dropped.
-                        var friend = AllFriends.Find(or => or.Id == friendID);
+                        var friend = AllFriends.Find(fr => fr.Id == friendID);
                         
                         if (friend != null)
                         {
@@ -657,11 +657,11 @@ namespace Lorvizo.Multiplayer.Friends
                         int state = response.GetInt("state");
                         int friendID = response.GetInt("friend_id");
                         
-                        // nm can be null when the sender is not in AllFriends; subscribers must
+                        // friend can be null when the sender is not in AllFriends; subscribers must
                         // handle a null friend.
-                        Friend nm = AllFriends.Find(pa => pa.Id == friendID);
+                        Friend friend = AllFriends.Find(fr => fr.Id == friendID);
                         
-                        OnFriendQRInvitationError(nm, (InvitationState)state);
+                        OnFriendQRInvitationError(friend, (InvitationState)state);
                         
                         break;
                     }
@@ -670,7 +670,7 @@ namespace Lorvizo.Multiplayer.Friends
                     {
                         int friendID = response.GetInt("friend_id");
                         
-                        Friend friend = AllFriends.Find(pc => pc.Id == friendID);
+                        Friend friend = AllFriends.Find(fr => fr.Id == friendID);
                         
                         if (friend != null)
                         {
@@ -688,7 +688,7 @@ namespace Lorvizo.Multiplayer.Friends
                     // For "friend_i_beat" and "friend_me_beat" both title and nickname must match,
                     // so a nickname change not yet applied through "friend_changename" drops the
                     // notice.
-                    var f = AllFriends.Find(pp => pp.Name == response.GetUtfString("title") && pp.Nickname == response.GetUtfString("nickname"));
+                    var f = AllFriends.Find(fr => fr.Name == response.GetUtfString("title") && fr.Nickname == response.GetUtfString("nickname"));
                     
                     if (f != null)
                         OnFriendIBeat(f, response.GetInt("prevPlace"), response.GetInt("currPlace"), response.GetInt("cups_my"), response.GetInt("cups"));
@@ -697,7 +697,7 @@ namespace Lorvizo.Multiplayer.Friends
                 
                 case "friend_me_beat":
                 {
-                    var f = AllFriends.Find(ps => ps.Name == response.GetUtfString("title") && ps.Nickname == response.GetUtfString("nickname"));
+                    var f = AllFriends.Find(fr => fr.Name == response.GetUtfString("title") && fr.Nickname == response.GetUtfString("nickname"));
                     
                     if (f != null)
                         OnFriendMeBeat(f, response.GetInt("prevPlace"), response.GetInt("currPlace"), response.GetInt("cups_my"), response.GetInt("cups"));
